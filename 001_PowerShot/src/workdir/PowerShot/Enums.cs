@@ -1,0 +1,180 @@
+using GalvoNor.Camera.PowerShot;
+
+namespace GalvoNor.Camera
+{
+	public enum FocusMode
+	{
+		Auto = 0,
+		Infinity = 1, 
+		Macro = 2, 
+		SuperMacro = 3,
+		Unknown = 4,
+	}
+
+	public enum PowerShotModel
+	{
+		Unknown = 0,
+		SX110 = 1,
+		A640= 2,
+	}
+
+	public enum Iso
+	{
+		Auto = PowerShot.Iso.Auto,
+		Iso6 = PowerShot.Iso.Iso_6,
+		Iso12 = PowerShot.Iso.Iso_12,
+		Iso25 = PowerShot.Iso.Iso_25,
+		Iso50 = PowerShot.Iso.Iso_50,
+		Iso64 = PowerShot.Iso.Iso_64,
+		Iso100 = PowerShot.Iso.Iso_100,
+		Iso200 = PowerShot.Iso.Iso_200,
+		Iso400 = PowerShot.Iso.Iso_400,
+		Iso800 = PowerShot.Iso.Iso_800,
+		Iso1600 = PowerShot.Iso.Iso_1600,
+		Iso3200 = PowerShot.Iso.Iso_3200,
+		Iso6400 = PowerShot.Iso.Iso_6400,
+	}
+
+	public enum Av
+	{
+		f1_0 = PowerShot.Av.f1_0,
+		f1_1 = PowerShot.Av.f1_1,
+		f1_2 = PowerShot.Av.f1_2,
+		f1_4 = PowerShot.Av.f1_4,
+		f1_6 = PowerShot.Av.f1_6,
+		f1_8 = PowerShot.Av.f1_8,
+		f2_0 = PowerShot.Av.f2_0,
+		f2_2 = PowerShot.Av.f2_2,
+		f2_5 = PowerShot.Av.f2_5,
+		f2_8 = PowerShot.Av.f2_8,
+		f3_2 = PowerShot.Av.f3_2,
+		f3_5 = PowerShot.Av.f3_5,
+		f4_0 = PowerShot.Av.f4_0,
+		f4_5 = PowerShot.Av.f4_5,
+		f5_6 = PowerShot.Av.f5_6,
+		f6_3 = PowerShot.Av.f6_3,
+		f6_7 = PowerShot.Av.f6_7,
+		f7_1 = PowerShot.Av.f7_1,
+		f8_0 = PowerShot.Av.f8_0,
+		f9_0 = PowerShot.Av.f9_0,
+		f9_5 = PowerShot.Av.f9_5,
+		f10 = PowerShot.Av.f10,
+		f11 = PowerShot.Av.f11,
+		f13 = PowerShot.Av.f13,
+		f14 = PowerShot.Av.f14,
+		f16 = PowerShot.Av.f16,
+		f18 = PowerShot.Av.f18,
+		f19 = PowerShot.Av.f19,
+		f20 = PowerShot.Av.f20,
+		f22 = PowerShot.Av.f22,
+		f25 = PowerShot.Av.f25,
+		f27 = PowerShot.Av.f27,
+		f29 = PowerShot.Av.f29,
+		f32 = PowerShot.Av.f32,
+		f36 = PowerShot.Av.f36,
+		f38 = PowerShot.Av.f38,
+		f40 = PowerShot.Av.f40,
+		f45 = PowerShot.Av.f45,
+		f51 = PowerShot.Av.f51,
+		f54 = PowerShot.Av.f54,
+		f57 = PowerShot.Av.f57,
+		f64 = PowerShot.Av.f64,
+		f72 = PowerShot.Av.f72,
+		f76 = PowerShot.Av.f76,
+		f81 = PowerShot.Av.f81,
+		f91 = PowerShot.Av.f91
+	}
+
+	public enum Tv
+	{
+		Bulb = PowerShot.Tv.Bulb,
+		Tv0_3 = PowerShot.Tv.Tv_0_3,
+		Tv0_4 = PowerShot.Tv.Tv_0_4,
+		Tv0_5 = PowerShot.Tv.Tv_0_5,
+		Tv0_6 = PowerShot.Tv.Tv_0_6,
+		Tv0_7 = PowerShot.Tv.Tv_0_7,
+		Tv0_8 = PowerShot.Tv.Tv_0_8,
+		Tv1=PowerShot.Tv.Tv_1,
+		Tv1_3=PowerShot.Tv.Tv_1_3,
+		Tv1_5=PowerShot.Tv.Tv_1_5,
+		Tv1_6=PowerShot.Tv.Tv_1_6,
+		Tv2=PowerShot.Tv.Tv_2,
+		Tv2_5=PowerShot.Tv.Tv_2_5,
+		Tv3=PowerShot.Tv.Tv_3,
+		Tv3_2=PowerShot.Tv.Tv_3_2,
+		Tv4=PowerShot.Tv.Tv_4,
+		Tv5=PowerShot.Tv.Tv_5,
+		Tv6=PowerShot.Tv.Tv_6,
+		Tv8=PowerShot.Tv.Tv_8,
+		Tv10=PowerShot.Tv.Tv_10,
+		Tv13=PowerShot.Tv.Tv_13,
+		Tv15=PowerShot.Tv.Tv_15,
+		Tv20=PowerShot.Tv.Tv_20,
+		Tv25=PowerShot.Tv.Tv_25,
+		Tv30=PowerShot.Tv.Tv_30,
+		Tv1__4000=PowerShot.Tv.Tv_1__4000 ,
+		Tv1__3200=PowerShot.Tv.Tv_1__3200 ,
+		Tv1__3000=PowerShot.Tv.Tv_1__3000 ,
+		Tv1__2500=PowerShot.Tv.Tv_1__2500 ,
+		Tv1__2000=PowerShot.Tv.Tv_1__2000 ,
+		Tv1__1600=PowerShot.Tv.Tv_1__1600 ,
+		Tv1__1500=PowerShot.Tv.Tv_1__1500 ,
+		Tv1__1250=PowerShot.Tv.Tv_1__1250 ,
+		Tv1__1000=PowerShot.Tv.Tv_1__1000 ,
+		Tv1__800=PowerShot.Tv.Tv_1__800 ,
+		Tv1__750=PowerShot.Tv.Tv_1__750 ,
+		Tv1__640=PowerShot.Tv.Tv_1__640 ,
+		Tv1__500=PowerShot.Tv.Tv_1__500 ,
+		Tv1__400=PowerShot.Tv.Tv_1__400 ,
+		Tv1__350=PowerShot.Tv.Tv_1__350,
+		Tv1__320=PowerShot.Tv.Tv_1__320 ,
+		Tv1__250=PowerShot.Tv.Tv_1__250 ,
+		Tv1__200=PowerShot.Tv.Tv_1__200 ,
+		Tv1__180=PowerShot.Tv.Tv_1__180 ,
+		Tv1__160=PowerShot.Tv.Tv_1__160 ,
+		Tv1__125=PowerShot.Tv.Tv_1__125 ,
+		Tv1__100=PowerShot.Tv.Tv_1__100 ,
+		Tv1__90=PowerShot.Tv.Tv_1__90 ,
+		Tv1__80=PowerShot.Tv.Tv_1__80 ,
+		Tv1__60=PowerShot.Tv.Tv_1__60 ,
+		Tv1__50=PowerShot.Tv.Tv_1__50 ,
+		Tv1__45=PowerShot.Tv.Tv_1__45 ,
+		Tv1__40=PowerShot.Tv.Tv_1__40 ,
+		Tv1__30=PowerShot.Tv.Tv_1__30 ,
+		Tv1__25=PowerShot.Tv.Tv_1__25,
+		Tv1__20=PowerShot.Tv.Tv_1__20 ,
+		Tv1__15=PowerShot.Tv.Tv_1__15 ,
+		Tv1__13=PowerShot.Tv.Tv_1__13 ,
+		Tv1__10=PowerShot.Tv.Tv_1__10 ,
+		Tv1__8=PowerShot.Tv.Tv_1__8 ,
+		Tv1__6=PowerShot.Tv.Tv_1__6 ,
+		Tv1__5=PowerShot.Tv.Tv_1__5 ,
+		Tv1__4=PowerShot.Tv.Tv_1__4 ,
+
+	}
+	public enum AutofocusMode
+	{
+		SingleShot = 0,
+		AIServo = 1,
+		AIFocus = 2,
+		Manual =3,
+		Continuous =4,
+	}
+	public enum RotationAngle
+	{
+		Rotation0 =0,
+		Rotation90=1,
+		Rotation180=2,
+		Rotation270=3,
+	}
+	public enum FlashMode
+	{
+		Off =  0,
+		Auto = 1,
+		On = 2,
+		RedeyeSuppression = 3,
+		LowSpeedSynchronization = 4,
+		AutoAndRedeyeSuppression = 5,
+		OnAndRedeyeSuppression = 6,
+	}
+}

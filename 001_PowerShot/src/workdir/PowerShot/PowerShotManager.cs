@@ -1,0 +1,89 @@
+using System;
+using GalvoNor.Camera.PowerShot;
+
+namespace GalvoNor.Camera
+{
+	public class PowerShotManager : IDisposable
+	{
+		public event EventHandler CameraAttached;
+		public event EventHandler CameraDetached;
+		public PowerShotManager()
+		{
+			camera = null;
+			isPrSdkStarted = false;
+		}
+
+		private void _dispose()
+		{
+			if (camera != null)
+				camera.Dispose();
+			camera = null;
+
+			if (isPrSdkStarted)
+			{
+				Module1.PR_FinishSDK();
+				isPrSdkStarted = false;
+			}
+		}
+
+		public void InitPrSdk()
+		{
+			uint rv = Module1.PR_StartSDK();
+			
+			//check error
+			if (rv != 0)
+			{
+				throw new PowerShotException("Failed to start PowerShot SDK",rv);
+			}
+			isPrSdkStarted = true;
+		}
+		public void FreeCamera()
+		{
+			if (!isPrSdkStarted)
+				throw new InvalidOperationException("PowerShot SDK not started");
+
+			if (camera != null)
+			{
+				camera.Dispose();
+				EventArgs ea = EventArgs.Empty;
+				if (CameraDetached != null) 
+					CameraDetached(this,ea);
+				camera = null;
+			}
+		}
+
+		public PowerShotCamera StillCamera
+		{
+			get
+			{
+				return camera; 
+			}
+		}
+
+		protected void OnCameraShutdown(object sender,EventArgs e)
+		{
+			EventArgs ea = EventArgs.Empty;
+			if (this.CameraDetached != null) 
+				CameraDetached(this,ea);
+			camera = null;
+		}
+		
+		//Dispose
+		protected virtual void Dispose(Boolean disposing)
+		{
+			if (disposing) _dispose();
+		}
+
+		public void Dispose()
+		{
+			this.Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+
+		#region Members
+
+		PowerShotCamera camera;
+		private bool isPrSdkStarted;
+		#endregion
+	}
+}

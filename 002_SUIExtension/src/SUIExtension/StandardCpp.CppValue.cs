@@ -1,0 +1,15 @@
+using System.Runtime.CompilerServices;
+using Microsoft.VisualC;
+
+namespace StandardCpp;
+
+[MiscellaneousBits(64)]
+[DebugInfoInPDB]
+[NativeCppClass]
+internal struct CppValue
+{
+    [SpecialName]
+    public static unsafe void AssignFrom(CppValue* _Par_0, CppValue* _Par_1)
+    {
+    }
+}

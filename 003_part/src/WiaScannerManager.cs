@@ -1,0 +1,279 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Drawing;
+using System.Reflection;
+using System.Runtime.ConstrainedExecution;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using GalvoNor.Drawing;
+
+// used to silence meaningless /doc warnings
+#pragma warning disable 1591
+
+namespace GalvoNor.Scanning
+{
+	[Serializable]
+	public class WiaException : System.Runtime.InteropServices.COMException
+	{
+		protected WiaException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+			: base(info, context) { }
+		public WiaException(string message, Exception inner)
+			: base(message, inner) { }
+		public WiaException(string message)
+			: base(message) { }
+		public WiaException() { }
+	}
+
+	#region Scanning Classes
+	/// <summary>
+	/// Represents a specific scanner.
+	/// </summary>
+	public class WiaScannerIdentifier
+		: IScannerIdentifier
+	{
+		unsafe public NativeDeviceInfo* info;
+		unsafe public WiaScannerIdentifier(NativeDeviceInfo* i)
+		{
+			this.info = i;
+		}
+		public virtual unsafe string ID => new String(info->ID);
+		public virtual unsafe string Name => new String(info->Name);
+	}
+
+	public class EventBridge
+	{
+		public unsafe event EventHandler ScanStarted;
+		public unsafe event EventHandler<ProgressEventArgs> ScanProgress;
+		public unsafe event EventHandler<ImageEventArgs> ScanComplete;
+		public unsafe void OnScanStarted()
+		{
+			EventHandler h;
+			{
+				EventArgs e = EventArgs.Empty;
+				h = ScanStarted;
+				if (h != null)
+					h(this, e);
+			}
+		}
+		[return: MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+		public unsafe bool OnScanProgress(int progress)
+		{
+			EventHandler<ProgressEventArgs> h;
+			{
+				ProgressEventArgs e = new ProgressEventArgs(progress, 100);
+				h = ScanProgress;
+				if (h != null)
+					h(this, e);
+				return e.Cancel;
+			}
+		}
+		public unsafe void OnScanComplete(Image bmp)
+		{
+			EventHandler<ImageEventArgs> h;
+			{
+				ImageEventArgs e = new ImageEventArgs(bmp);
+				h = ScanComplete;
+				if (h != null)
+					h(this, e);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Represents a connection to a WIA device.
+	/// </summary>
+	public partial class WiaScanner
+		: IScanner
+	{
+		unsafe NativeScanner* pScanner;
+
+		// state
+		PaperSource source;
+		bool cancel;
+
+		unsafe public WiaScanner(NativeScanner* scanner)
+		{
+			this.pScanner = scanner;
+			this.source = PaperSource.Glass;
+			ScannerEvents* p = &scanner->scannerEvent;
+			NativeModule.GetEventBridge(p).ScanStarted += new EventHandler(OnScanStarted);
+			NativeModule.GetEventBridge(p).ScanProgress += new EventHandler<ProgressEventArgs>(OnScanProgress);
+			NativeModule.GetEventBridge(p).ScanComplete += new EventHandler<ImageEventArgs>(OnScanComplete);
+		}
+		public void OnScanStarted(object sender, EventArgs args)
+		{
+			raise_ScanStarted(this, args);
+		}
+		public void OnScanProgress(object sender, ProgressEventArgs args)
+		{
+			raise_ScanProgress(this, args);
+			if (cancel)
+				args.Cancel = true;
+		}
+		public void OnScanComplete(object sender, ImageEventArgs args)
+		{
+			raise_ScanComplete(this, args);
+		}
+
+		unsafe void ReleaseScanner()
+		{
+			NativeScanner* p = pScanner;
+			if (p != null)
+			{
+				NativeModule.DestroyScanner(p);
+				NativeModule.Delete(p);
+			}
+			pScanner = null;
+		}
+
+		public virtual unsafe string Manufacturer => new String(pScanner->rde.bstrVendorDescription);
+		public virtual unsafe string Model => new String(pScanner->rde.bstrFriendlyName);
+		public virtual unsafe string ID => new String(pScanner->rde.bstrDeviceID);
+		public virtual PaperSource PaperSource { get => source; set => source = value; }
+		public virtual PaperSize PaperSize { get => PaperSize.Max; set { var size = PaperSizes.GetSizeInMm(value); ScanArea = size; } }
+		public virtual unsafe bool IsScanInProgress => pScanner->IsScanInProgress == 1;
+
+		public virtual unsafe event EventHandler ScanStarted;
+		protected virtual unsafe void raise_ScanStarted(object value0, System.EventArgs value1)
+		{
+			EventHandler h;
+			h = ScanStarted;
+			if (h != null) h(value0, value1);
+		}
+		public virtual unsafe event EventHandler<ProgressEventArgs> ScanProgress;
+		protected virtual unsafe void raise_ScanProgress(object value0, GalvoNor.Drawing.ProgressEventArgs value1)
+		{
+			EventHandler<ProgressEventArgs> h;
+			h = ScanProgress;
+			if (h != null) h(value0, value1);
+		}
+		public virtual unsafe event EventHandler<ImageEventArgs> ScanComplete;
+		protected virtual unsafe void raise_ScanComplete(object value0, GalvoNor.Drawing.ImageEventArgs value1)
+		{
+			EventHandler<ImageEventArgs> h;
+			h = ScanComplete;
+			if (h != null) h(value0, value1);
+		}
+
+		public virtual unsafe ReadOnlyCollection<PaperSource> GetPaperSources()
+		{
+			var list = new List<PaperSource>();
+			if (pScanner->rde.fFeeder != 0)
+				list.Add(PaperSource.Feeder);
+			if (pScanner->rde.fFlatbed != 0)
+				list.Add(PaperSource.Glass);
+			if (pScanner->rde.fFilmScan != 0)
+				list.Add(PaperSource.Filmscan);
+			return new ReadOnlyCollection<PaperSource>(list);
+		}
+
+		unsafe public virtual Size GetBedSize(PaperSource source)
+		{
+			NativeScanner* p = pScanner;
+			Size sz = new Size(p->rde._szBedSize.Width, p->rde._szBedSize.Height);
+			return sz;
+		}
+		public virtual ReadOnlyCollection<GalvoNor.Drawing.PaperSize> GetSupportedPaperSizes(PaperSource source)
+		{
+			return PaperSizes.GetSizesFromMm(GetBedSize(source));
+		}
+
+		public virtual void Reset()
+		{
+		}
+		public virtual void Cancel()
+		{
+			cancel = true;
+		}
+
+		public static int GetImageIntent(ColorFormat mode)
+		{
+			switch (mode)
+			{
+				case ColorFormat.Color:
+					return (int)ScannerIntent.ColorIntent;
+				case ColorFormat.Gray:
+					return (int)ScannerIntent.GrayscaleIntent;
+				case ColorFormat.Lineart:
+					return (int)ScannerIntent.VidcaptureIntent;
+				default:
+					throw new InvalidEnumArgumentException("mode", (int)mode, typeof(ColorFormat));
+			}
+		}
+
+		public static ColorFormat GetColorFormat(int intent)
+		{
+			intent &= 0xf;
+			switch ((ScannerIntent)intent)
+			{
+				case ScannerIntent.UnknownIntent:
+					return ColorFormat.RGB;
+				case ScannerIntent.ColorIntent:
+					return ColorFormat.Color;
+				case ScannerIntent.GrayscaleIntent:
+					return ColorFormat.Gray;
+				case ScannerIntent.VidcaptureIntent:
+					return ColorFormat.Lineart;
+			}
+			throw new InvalidEnumArgumentException("intent", intent, typeof(int));
+		}
+
+		unsafe protected virtual void Dispose(bool h)
+		{
+			if (h)
+			{
+				NativeScanner* p = pScanner;
+				if (p != null)
+				{
+					NativeModule.DestroyScanner(p);
+					NativeModule.Delete(p);
+				}
+				pScanner = null;
+			}
+		}
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+
+	[DefaultMember("Item")]
+	public class WiaScannerCollection
+		: ScannerCollectionBase
+	{
+		unsafe public WiaScannerCollection(NativeScannerManager* mgr)
+		{
+			this.mgr = mgr;
+			Update();
+		}
+		unsafe NativeScannerManager* mgr;
+	}
+
+	public partial class WiaScannerManager
+		: ScannerManagerBase
+	{
+		unsafe public NativeScannerManager* ManagerHandle;
+
+		[HandleProcessCorruptedStateExceptions]
+		protected override void Dispose(bool h)
+		{
+			if (h)
+			{
+				try
+				{
+					CloseManager();
+				}
+				finally
+				{
+					base.Dispose(true);
+				}
+			}
+			else
+				base.Dispose(false);
+		}
+	}
+	#endregion
+}
