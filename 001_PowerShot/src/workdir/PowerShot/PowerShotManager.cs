@@ -52,6 +52,23 @@ namespace GalvoNor.Camera
 			}
 		}
 
+		public void AttachCamera()
+		{
+			if (!isPrSdkStarted)
+				throw new InvalidOperationException("PowerShot SDK not started");
+
+			if (camera == null)
+			{
+				camera = PowerShotCamera.Open();
+				if (camera != null)
+				{
+					camera.Shutdown += OnCameraShutdown;
+					if (CameraAttached != null)
+						CameraAttached(this, EventArgs.Empty);
+				}
+			}
+		}
+
 		public PowerShotCamera StillCamera
 		{
 			get
