@@ -8,13 +8,13 @@ namespace GalvoNor.Tests
 	public class PowerShotTests
 	{
 		// the stand-in SDK's controls for what the camera does by itself, and its own entry points
-		[DllImport("prsdk")]
+		[DllImport("stubs")]
 		static extern void PRStub_SetStartError(uint code);
-		[DllImport("prsdk")]
+		[DllImport("stubs")]
 		static extern void PRStub_ShutdownCamera();
-		[DllImport("prsdk")]
+		[DllImport("stubs")]
 		static extern uint PR_ConnectCamera(uint cameraHandle);
-		[DllImport("prsdk")]
+		[DllImport("stubs")]
 		static extern unsafe uint PR_GetDeviceList(uint* bufferSize, byte* deviceList);
 
 		int attached, detached;

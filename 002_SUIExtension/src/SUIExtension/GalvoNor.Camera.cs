@@ -66,7 +66,7 @@ public class AndroidCamera : IDisposable
     {
         width = 1280;
         motionInterval = 12;
-        var bridgeMemory = (CameraBridge*)Module1.@new(4u);
+        var bridgeMemory = (CameraBridge*)Module1.@new((uint)sizeof(void*));
         try
         {
             if (bridgeMemory != null)
@@ -84,7 +84,7 @@ public class AndroidCamera : IDisposable
         Module1.SetGcHandleTarget((NativeBridgeState*)bridge, this);
         try
         {
-            var cameraMemory = (NativeAndroidCamera*)Module1.@new(8389388u);
+            var cameraMemory = (NativeAndroidCamera*)Module1.@new(8389428u);
             try
             {
                 camera = cameraMemory != null ? cameraMemory->Construct(devHandle, bridge) : null;
