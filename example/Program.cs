@@ -3,6 +3,8 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Threading;
 using GalvoNor.Camera;
+using GalvoNor.Drawing;
+using GalvoNor.Scanning;
 
 // A caller of the GalvoNor library: the PowerShot camera, the phone camera and a WIA scanner.
 static unsafe class Program
@@ -55,5 +57,21 @@ static unsafe class Program
             phone.Disconnect();
         }
         CloseHandle(device);
+
+        using (var wia = new WiaScannerManager())
+        {
+            WiaScannerCollection scanners = wia.GetScanners();
+            foreach (IScannerIdentifier id in scanners)
+                Console.WriteLine("Scanner: {0} ({1})", id.Name, id.ID);
+            using (WiaScanner scanner = wia.OpenScanner(scanners[0]))
+            {
+                Console.WriteLine("{0} {1}, bed {2} mm, paper sizes: {3}", scanner.Manufacturer, scanner.Model,
+                    scanner.GetBedSize(PaperSource.Glass), string.Join(", ", scanner.GetSupportedPaperSizes(PaperSource.Glass)));
+                scanner.ScanProgress += (s, e) => Console.Write("\rScanning {0}%", e.Progress);
+                scanner.ScanComplete += (s, e) => Console.WriteLine("\nScanned {0}x{1}", e.Image.Width, e.Image.Height);
+                scanner.PaperSize = PaperSize.A4;
+                scanner.Scan(ColorFormat.Color);
+            }
+        }
     }
 }

@@ -98,9 +98,9 @@ namespace GalvoNor.Scanning
 			this.pScanner = scanner;
 			this.source = PaperSource.Glass;
 			ScannerEvents* p = &scanner->scannerEvent;
-			NativeModule.GetEventBridge(p).ScanStarted += new EventHandler(OnScanStarted);
-			NativeModule.GetEventBridge(p).ScanProgress += new EventHandler<ProgressEventArgs>(OnScanProgress);
-			NativeModule.GetEventBridge(p).ScanComplete += new EventHandler<ImageEventArgs>(OnScanComplete);
+			Module1.GetEventBridge(p).ScanStarted += new EventHandler(OnScanStarted);
+			Module1.GetEventBridge(p).ScanProgress += new EventHandler<ProgressEventArgs>(OnScanProgress);
+			Module1.GetEventBridge(p).ScanComplete += new EventHandler<ImageEventArgs>(OnScanComplete);
 		}
 		public void OnScanStarted(object sender, EventArgs args)
 		{
@@ -122,8 +122,8 @@ namespace GalvoNor.Scanning
 			NativeScanner* p = pScanner;
 			if (p != null)
 			{
-				NativeModule.DestroyScanner(p);
-				NativeModule.Delete(p);
+				Module1.DestroyScanner(p);
+				Module1.delete(p);
 			}
 			pScanner = null;
 		}
@@ -227,8 +227,8 @@ namespace GalvoNor.Scanning
 				NativeScanner* p = pScanner;
 				if (p != null)
 				{
-					NativeModule.DestroyScanner(p);
-					NativeModule.Delete(p);
+					Module1.DestroyScanner(p);
+					Module1.delete(p);
 				}
 				pScanner = null;
 			}
@@ -248,6 +248,12 @@ namespace GalvoNor.Scanning
 		{
 			this.mgr = mgr;
 			Update();
+		}
+		public override unsafe void Update()
+		{
+			Items.Clear();
+			for (int i = 0; i < mgr->count; i++)
+				Items.Add(new WiaScannerIdentifier(mgr->devices + i));
 		}
 		unsafe NativeScannerManager* mgr;
 	}

@@ -374,6 +374,23 @@ internal unsafe partial class Module1
         return (AndroidCamera)handle.Target;
     }
 
+    [SecuritySafeCritical]
+    internal static GalvoNor.Scanning.EventBridge GetEventBridge(GalvoNor.Scanning.ScannerEvents* events)
+    {
+        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(events->bridge));
+        return (GalvoNor.Scanning.EventBridge)handle.Target;
+    }
+
+    [SecurityCritical]
+    internal static void DestroyScanner(GalvoNor.Scanning.NativeScanner* scanner)
+    {
+        GCHandle.FromIntPtr(new IntPtr(scanner->scannerEvent.bridge)).Free();
+        SysFreeString(scanner->rde.bstrVendorDescription);
+        SysFreeString(scanner->rde.bstrFriendlyName);
+        SysFreeString(scanner->rde.bstrDeviceID);
+        WiaItem2_Release(scanner->item);
+    }
+
     internal static void DisposeProxy(StandardCpp.ImageBufferConstIterator* iterator)
     {
     }
