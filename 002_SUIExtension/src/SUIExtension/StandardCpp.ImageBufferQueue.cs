@@ -1,4 +1,5 @@
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using Microsoft.VisualC;
 
 namespace StandardCpp;
@@ -17,6 +18,7 @@ internal struct ImageBufferIterator
 {
 }
 
+[StructLayout(LayoutKind.Sequential, Size = 16)]
 [NativeCppClass]
 internal struct ImageBufferConstIterator
 {
