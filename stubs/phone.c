@@ -21,7 +21,7 @@ static struct {
     pthread_cond_t cond;
     pthread_t thread;
     int open, identified, previewing, streaming, moving, unplugged, x;
-    int width, height, fps, bitrate, zoom, refocus, pong, pings, pingRequested, answered, stills;
+    int width, height, fps, bitrate, zoom, refocus, pong, pings, pingRequested, answered;
     uint32_t timeout;
     char ids[2][64];
     uint8_t *out;
@@ -97,7 +97,6 @@ static void send_still(void)
         for (int x = 0; x < W; x++)
             memset(bmp + 54 + ((H - 1 - y) * W + x) * 3, scene(x, y, W, H), 3);
     send_message(4, bmp, SIZE);
-    phone.stills++;
 }
 
 static int value_at(const uint8_t *p) { return (int)((uint32_t)p[0] << 24 | p[1] << 16 | p[2] << 8 | p[3]); }
@@ -340,9 +339,9 @@ void PhoneStub_Act(const char *action, int value)
 int PhoneStub_Get(const char *what)
 {
     static const char *names[] = { "open", "previewing", "streaming", "width", "height", "fps", "bitrate",
-                                   "zoom", "refocus", "pong", "pings", "answered", "stills" };
+                                   "zoom", "refocus", "pong", "pings", "answered" };
     int *values[] = { &phone.open, &phone.previewing, &phone.streaming, &phone.width, &phone.height, &phone.fps,
-                      &phone.bitrate, &phone.zoom, &phone.refocus, &phone.pong, &phone.pings, &phone.answered, &phone.stills };
+                      &phone.bitrate, &phone.zoom, &phone.refocus, &phone.pong, &phone.pings, &phone.answered };
     int result = -1;
     pthread_mutex_lock(&phone.lock);
     for (size_t i = 0; i < sizeof names / sizeof *names; i++)
