@@ -37,15 +37,12 @@ uint32_t PR_FinishSDK(void)
 
 uint32_t PR_GetDeviceList(uint32_t *bufferSize, uint8_t *list)
 {
-    static const char model[] = "Canon PowerShot SX110 IS";
     if (!started)
         return ERROR_SDK_NOT_STARTED;
     if (*bufferSize < 4 + DEVICE_INFO_SIZE)
         return 0x0000007Au;                /* the buffer is too small */
     memset(list, 0, 4 + DEVICE_INFO_SIZE);
     *(uint32_t *)list = 1;
-    for (size_t i = 0; i < sizeof model - 1; i++)   /* ModelName, after the 512 wide chars of DeviceInternalName */
-        list[4 + 1024 + 2 * i] = (uint8_t)model[i];
     *bufferSize = 4 + DEVICE_INFO_SIZE;
     return 0;
 }
