@@ -1,7 +1,8 @@
 /* Stand-in for Canon's PowerShot SDK (PRSDK.dll) and the camera behind it.
  * It lists one connected PowerShot, creates, connects and disconnects its camera object and
  * keeps the event callback that the library sets. A camera is a device these machines lack:
- * PRStub_SetStartError makes the next PR_StartSDK refuse with a code, and PRStub_ShutdownCamera
+ * PRStub_SetStartError makes PR_StartSDK refuse with a code, PRStub_SetConnectError does the same
+ * for PR_ConnectCamera (a busy camera), and PRStub_ShutdownCamera
  * reports that the camera shut down, as the real camera does when it is switched off. */
 #include <stdint.h>
 #include <string.h>
@@ -14,11 +15,12 @@ typedef uint32_t (*EventCallBack)(uint32_t camera, uint32_t context, void *event
 #define DEVICE_INFO_SIZE 1108u             /* one device entry: names, generation, ids, port */
 
 static int started, created, connected;
-static uint32_t startError;
+static uint32_t startError, connectError;
 static EventCallBack callback;
 static uint32_t callbackContext;
 
 void PRStub_SetStartError(uint32_t code) { startError = code; }
+void PRStub_SetConnectError(uint32_t code) { connectError = code; }
 
 uint32_t PR_StartSDK(void)
 {
@@ -68,6 +70,8 @@ uint32_t PR_ConnectCamera(uint32_t camera)
 {
     if (camera != CAMERA_HANDLE || !created)
         return ERROR_INVALID_HANDLE;
+    if (connectError)
+        return connectError;
     connected = 1;
     return 0;
 }

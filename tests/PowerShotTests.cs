@@ -11,7 +11,11 @@ namespace GalvoNor.Tests
 		[DllImport("stubs")]
 		static extern void PRStub_SetStartError(uint code);
 		[DllImport("stubs")]
+		static extern void PRStub_SetConnectError(uint code);
+		[DllImport("stubs")]
 		static extern void PRStub_ShutdownCamera();
+		[DllImport("stubs")]
+		static extern uint PR_DestroyCameraObject(uint cameraHandle);
 		[DllImport("stubs")]
 		static extern uint PR_ConnectCamera(uint cameraHandle);
 		[DllImport("stubs")]
@@ -57,6 +61,27 @@ namespace GalvoNor.Tests
 			}
 			Assert.Throws<InvalidOperationException>(() => manager.FreeCamera());
 			Assert.Throws<InvalidOperationException>(() => manager.AttachCamera());
+		}
+
+		[Fact]
+		public void RefusedConnectReleasesTheCameraObject()
+		{
+			using (var manager = new PowerShotManager())
+			{
+				manager.InitPrSdk();
+				PRStub_SetConnectError(0x80000104);
+				try
+				{
+					var ex = Assert.Throws<PowerShotException>(() => manager.AttachCamera());
+					Assert.Equal(0x80000104u, ex.ErrorCode);
+				}
+				finally
+				{
+					PRStub_SetConnectError(0);
+				}
+				Assert.Null(manager.StillCamera);
+				Assert.NotEqual(0u, PR_DestroyCameraObject(1));
+			}
 		}
 
 		[Fact]

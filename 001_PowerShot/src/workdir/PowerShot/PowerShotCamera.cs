@@ -29,9 +29,17 @@ namespace GalvoNor.Camera
 			uint h;
 			Check(Module1.PR_CreateCameraObject(deviceInfo, &h), "Failed to create the camera object");
 			handle = h;
-			Check(Module1.PR_ConnectCamera(handle), "Failed to connect the camera");
-			eventCallback = new Module1.prSetEventCB(OnCameraEvent);
-			Check(Module1.PR_SetEventCallBack(handle, 0, eventCallback), "Failed to set the camera's event callback");
+			try
+			{
+				Check(Module1.PR_ConnectCamera(handle), "Failed to connect the camera");
+				eventCallback = new Module1.prSetEventCB(OnCameraEvent);
+				Check(Module1.PR_SetEventCallBack(handle, 0, eventCallback), "Failed to set the camera's event callback");
+			}
+			catch
+			{
+				Dispose();
+				throw;
+			}
 		}
 
 		static void Check(uint rv, string message)
