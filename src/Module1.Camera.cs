@@ -19,10 +19,10 @@ internal unsafe partial class Module1
     private const int ScalerOffset = 72;
     private const int FrameQueueOffset = 80;
     private const int DleCodecOffset = 0x214;
-    private const int FrameLockOffset = 0x8002A4;
-    private const int ProcessorLockOffset = 0x8002BC;
-    private const int FrameOffset = 0x8002D4;
-    private const int CameraSize = 8389428;
+    internal const int FrameLockOffset = 0x8002A4;
+    internal const int ProcessorLockOffset = 0x8002BC;
+    internal const int FrameOffset = 0x8002D4;
+    internal const int CameraSize = 8389428;
     private const int DleFrameCapacity = 0x800000;
     private const uint FrameQueueCapacity = 8;
     private const int ReadBufferSize = 16384;

@@ -23,10 +23,10 @@ internal unsafe partial class Module1
     private const int EncoderLockOffset = 0x80022C;
     private const int EncoderQueueFullOffset = 0x80025C;
     private const int BridgeOffset = 0x800260;
-    private const int StateLockOffset = 0x80027C;
+    internal const int StateLockOffset = 0x80027C;
     private const int StoppingFlagOffset = 0x800294;
     private const int CapturingFlagOffset = 0x800295;
-    private const int PreviewingFlagOffset = 0x800296;
+    internal const int PreviewingFlagOffset = 0x800296;
     private const int ReadyValueOffset = 0x800298;
     private const int DleReceiverOffset = 0x800008;
 

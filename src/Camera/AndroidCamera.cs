@@ -84,7 +84,7 @@ public class AndroidCamera : IDisposable
         Module1.SetGcHandleTarget((NativeBridgeState*)bridge, this);
         try
         {
-            var cameraMemory = (NativeAndroidCamera*)Module1.@new(8389428u);
+            var cameraMemory = (NativeAndroidCamera*)Module1.@new((uint)Module1.CameraSize);
             try
             {
                 camera = cameraMemory != null ? cameraMemory->Construct(devHandle, bridge) : null;
@@ -118,7 +118,7 @@ public class AndroidCamera : IDisposable
     {
         if (camera != null)
         {
-            Module1.EnterCriticalSection((_RTL_CRITICAL_SECTION*)((byte*)camera + 8389308L));
+            Module1.EnterCriticalSection((_RTL_CRITICAL_SECTION*)((byte*)camera + Module1.ProcessorLockOffset));
             if (processor != null)
             {
                 Module1.DisposeImageProcessor(processor);
@@ -132,7 +132,7 @@ public class AndroidCamera : IDisposable
             }
 
             converter = null;
-            Module1.LeaveCriticalSection((_RTL_CRITICAL_SECTION*)((byte*)camera + 8389308L));
+            Module1.LeaveCriticalSection((_RTL_CRITICAL_SECTION*)((byte*)camera + Module1.ProcessorLockOffset));
         }
 
         if (camera != null)
@@ -154,17 +154,16 @@ public class AndroidCamera : IDisposable
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe bool IsReady()
     {
-        var nativeAndroidCamera = camera;
-        if (nativeAndroidCamera == null)
+        if (camera == null)
         {
             throw new ObjectDisposedException("AndroidCamera");
         }
 
-        var pRTL_CRITICAL_SECTION = (_RTL_CRITICAL_SECTION*)((byte*) nativeAndroidCamera + 8389244L);
-        Module1.EnterCriticalSection(pRTL_CRITICAL_SECTION);
-        var flag = *(byte*) ((byte*) nativeAndroidCamera + 8389270L);
-        Module1.LeaveCriticalSection(pRTL_CRITICAL_SECTION);
-        return flag != 0;
+        var stateLock = (_RTL_CRITICAL_SECTION*)((byte*)camera + Module1.StateLockOffset);
+        Module1.EnterCriticalSection(stateLock);
+        var previewing = *((byte*)camera + Module1.PreviewingFlagOffset);
+        Module1.LeaveCriticalSection(stateLock);
+        return previewing != 0;
     }
 
     public unsafe void Disconnect()
@@ -314,8 +313,8 @@ public class AndroidCamera : IDisposable
             throw new ArgumentOutOfRangeException("percentile");
         }
 
-        var num = percentile / 2;
-        if (contrast - num >= 0 && num + contrast <= 100)
+        var halfPercentile = percentile / 2;
+        if (contrast - halfPercentile >= 0 && halfPercentile + contrast <= 100)
         {
             contrastPercentile = percentile;
             this.contrast = contrast;
@@ -500,7 +499,7 @@ public class AndroidCamera : IDisposable
 
         try
         {
-            Module1.EnterCriticalSection((_RTL_CRITICAL_SECTION*)((byte*)camera + 8389308L));
+            Module1.EnterCriticalSection((_RTL_CRITICAL_SECTION*)((byte*)camera + Module1.ProcessorLockOffset));
             if (processor == null)
             {
                 return 0f;
@@ -508,18 +507,16 @@ public class AndroidCamera : IDisposable
 
             try
             {
-                Module1.EnterCriticalSection((_RTL_CRITICAL_SECTION*)((byte*)camera + 8389284L));
-                processor->AddFrame((OpenCv.Mat*)((byte*)camera + 8389332L));
+                Module1.EnterCriticalSection((_RTL_CRITICAL_SECTION*)((byte*)camera + Module1.FrameLockOffset));
+                processor->AddFrame((OpenCv.Mat*)((byte*)camera + Module1.FrameOffset));
             }
             finally
             {
-                Module1.LeaveCriticalSection((_RTL_CRITICAL_SECTION*)((byte*)camera + 8389284L));
+                Module1.LeaveCriticalSection((_RTL_CRITICAL_SECTION*)((byte*)camera + Module1.FrameLockOffset));
             }
 
-            var num = frameCount + 1;
-            frameCount = num;
-            var num2 = motionInterval;
-            if (num2 != 0 && num % num2 != 0)
+            frameCount++;
+            if (motionInterval != 0 && frameCount % motionInterval != 0)
             {
                 return 0f;
             }
@@ -529,7 +526,7 @@ public class AndroidCamera : IDisposable
         }
         finally
         {
-            Module1.LeaveCriticalSection((_RTL_CRITICAL_SECTION*)((byte*)camera + 8389308L));
+            Module1.LeaveCriticalSection((_RTL_CRITICAL_SECTION*)((byte*)camera + Module1.ProcessorLockOffset));
         }
     }
 
@@ -539,7 +536,7 @@ public class AndroidCamera : IDisposable
         {
             try
             {
-                Module1.EnterCriticalSection((_RTL_CRITICAL_SECTION*)((byte*)camera + 8389308L));
+                Module1.EnterCriticalSection((_RTL_CRITICAL_SECTION*)((byte*)camera + Module1.ProcessorLockOffset));
                 if (processor != null)
                 {
                     Module1.ResetImageProcessor(processor);
@@ -547,7 +544,7 @@ public class AndroidCamera : IDisposable
             }
             finally
             {
-                Module1.LeaveCriticalSection((_RTL_CRITICAL_SECTION*)((byte*)camera + 8389308L));
+                Module1.LeaveCriticalSection((_RTL_CRITICAL_SECTION*)((byte*)camera + Module1.ProcessorLockOffset));
             }
         }
     }
