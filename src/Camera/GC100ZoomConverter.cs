@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using GalvoNor.Drawing;
 
 namespace GalvoNor.Camera;
 
@@ -24,29 +25,29 @@ public class GC100ZoomConverter
             throw new ArgumentOutOfRangeException("zoom");
         }
 
-        var val = int.MaxValue;
-        var num = (int) Math.Round(zoom * 100f);
+        var nearest = int.MaxValue;
+        var ratio = (int) Math.Round(zoom * 100f);
         int result = default;
-        for (int num2 = 0; num2 < ratios.Length; num2++)
+        for (int step = 0; step < ratios.Length; step++)
         {
-            var num3 = Math.Abs(ratios[num2] - num);
-            if (num3 < val)
+            var distance = Math.Abs(ratios[step] - ratio);
+            if (distance < nearest)
             {
-                result = num2;
-                val = num3;
+                result = step;
+                nearest = distance;
             }
         }
 
         return result;
     }
 
-    public virtual float GetActualZoom(GalvoNor.Drawing.PaperSize size)
+    public virtual float GetActualZoom(PaperSize size)
     {
         return size switch
         {
-            GalvoNor.Drawing.PaperSize.A3 => A3Zoom,
-            GalvoNor.Drawing.PaperSize.A4 => A4Zoom,
-            _ => throw new InvalidEnumArgumentException("size", (int)size, typeof(GalvoNor.Drawing.PaperSize)),
+            PaperSize.A3 => A3Zoom,
+            PaperSize.A4 => A4Zoom,
+            _ => throw new InvalidEnumArgumentException("size", (int)size, typeof(PaperSize)),
         };
     }
 
