@@ -15,7 +15,7 @@ using GalvoNor.Drawing;
 namespace GalvoNor.Scanning
 {
 	[Serializable]
-	public class WiaException : System.Runtime.InteropServices.COMException
+	public class WiaException : COMException
 	{
 		protected WiaException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
 			: base(info, context) { }
@@ -34,9 +34,9 @@ namespace GalvoNor.Scanning
 		: IScannerIdentifier
 	{
 		unsafe public NativeDeviceInfo* info;
-		unsafe public WiaScannerIdentifier(NativeDeviceInfo* i)
+		unsafe public WiaScannerIdentifier(NativeDeviceInfo* info)
 		{
-			this.info = i;
+			this.info = info;
 		}
 		public virtual unsafe string ID => new String(info->ID);
 		public virtual unsafe string Name => new String(info->Name);
@@ -44,40 +44,29 @@ namespace GalvoNor.Scanning
 
 	public class EventBridge
 	{
-		public unsafe event EventHandler ScanStarted;
-		public unsafe event EventHandler<ProgressEventArgs> ScanProgress;
-		public unsafe event EventHandler<ImageEventArgs> ScanComplete;
-		public unsafe void OnScanStarted()
+		public event EventHandler ScanStarted;
+		public event EventHandler<ProgressEventArgs> ScanProgress;
+		public event EventHandler<ImageEventArgs> ScanComplete;
+		public void OnScanStarted()
 		{
-			EventHandler h;
-			{
-				EventArgs e = EventArgs.Empty;
-				h = ScanStarted;
-				if (h != null)
-					h(this, e);
-			}
+			EventHandler h = ScanStarted;
+			if (h != null)
+				h(this, EventArgs.Empty);
 		}
-		[return: MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-		public unsafe bool OnScanProgress(int progress)
+		[return: MarshalAs(UnmanagedType.U1)]
+		public bool OnScanProgress(int progress)
 		{
-			EventHandler<ProgressEventArgs> h;
-			{
-				ProgressEventArgs e = new ProgressEventArgs(progress, 100);
-				h = ScanProgress;
-				if (h != null)
-					h(this, e);
-				return e.Cancel;
-			}
+			ProgressEventArgs e = new ProgressEventArgs(progress, 100);
+			EventHandler<ProgressEventArgs> h = ScanProgress;
+			if (h != null)
+				h(this, e);
+			return e.Cancel;
 		}
-		public unsafe void OnScanComplete(Image bmp)
+		public void OnScanComplete(Image bmp)
 		{
-			EventHandler<ImageEventArgs> h;
-			{
-				ImageEventArgs e = new ImageEventArgs(bmp);
-				h = ScanComplete;
-				if (h != null)
-					h(this, e);
-			}
+			EventHandler<ImageEventArgs> h = ScanComplete;
+			if (h != null)
+				h(this, new ImageEventArgs(bmp));
 		}
 	}
 
@@ -97,10 +86,10 @@ namespace GalvoNor.Scanning
 		{
 			this.pScanner = scanner;
 			this.source = PaperSource.Glass;
-			ScannerEvents* p = &scanner->scannerEvent;
-			Module1.GetEventBridge(p).ScanStarted += new EventHandler(OnScanStarted);
-			Module1.GetEventBridge(p).ScanProgress += new EventHandler<ProgressEventArgs>(OnScanProgress);
-			Module1.GetEventBridge(p).ScanComplete += new EventHandler<ImageEventArgs>(OnScanComplete);
+			ScannerEvents* events = &scanner->scannerEvent;
+			Module1.GetEventBridge(events).ScanStarted += new EventHandler(OnScanStarted);
+			Module1.GetEventBridge(events).ScanProgress += new EventHandler<ProgressEventArgs>(OnScanProgress);
+			Module1.GetEventBridge(events).ScanComplete += new EventHandler<ImageEventArgs>(OnScanComplete);
 		}
 		public void OnScanStarted(object sender, EventArgs args)
 		{
@@ -132,29 +121,26 @@ namespace GalvoNor.Scanning
 		public virtual unsafe string Model => new String(pScanner->rde.bstrFriendlyName);
 		public virtual unsafe string ID => new String(pScanner->rde.bstrDeviceID);
 		public virtual PaperSource PaperSource { get => source; set => source = value; }
-		public virtual PaperSize PaperSize { get => PaperSize.Max; set { var size = PaperSizes.GetSizeInMm(value); ScanArea = size; } }
+		public virtual PaperSize PaperSize { get => PaperSize.Max; set => ScanArea = PaperSizes.GetSizeInMm(value); }
 		public virtual unsafe bool IsScanInProgress => pScanner->IsScanInProgress == 1;
 
-		public virtual unsafe event EventHandler ScanStarted;
-		protected virtual unsafe void raise_ScanStarted(object value0, System.EventArgs value1)
+		public virtual event EventHandler ScanStarted;
+		protected virtual void raise_ScanStarted(object sender, EventArgs e)
 		{
-			EventHandler h;
-			h = ScanStarted;
-			if (h != null) h(value0, value1);
+			EventHandler h = ScanStarted;
+			if (h != null) h(sender, e);
 		}
-		public virtual unsafe event EventHandler<ProgressEventArgs> ScanProgress;
-		protected virtual unsafe void raise_ScanProgress(object value0, GalvoNor.Drawing.ProgressEventArgs value1)
+		public virtual event EventHandler<ProgressEventArgs> ScanProgress;
+		protected virtual void raise_ScanProgress(object sender, ProgressEventArgs e)
 		{
-			EventHandler<ProgressEventArgs> h;
-			h = ScanProgress;
-			if (h != null) h(value0, value1);
+			EventHandler<ProgressEventArgs> h = ScanProgress;
+			if (h != null) h(sender, e);
 		}
-		public virtual unsafe event EventHandler<ImageEventArgs> ScanComplete;
-		protected virtual unsafe void raise_ScanComplete(object value0, GalvoNor.Drawing.ImageEventArgs value1)
+		public virtual event EventHandler<ImageEventArgs> ScanComplete;
+		protected virtual void raise_ScanComplete(object sender, ImageEventArgs e)
 		{
-			EventHandler<ImageEventArgs> h;
-			h = ScanComplete;
-			if (h != null) h(value0, value1);
+			EventHandler<ImageEventArgs> h = ScanComplete;
+			if (h != null) h(sender, e);
 		}
 
 		public virtual unsafe ReadOnlyCollection<PaperSource> GetPaperSources()
@@ -171,11 +157,9 @@ namespace GalvoNor.Scanning
 
 		unsafe public virtual Size GetBedSize(PaperSource source)
 		{
-			NativeScanner* p = pScanner;
-			Size sz = new Size(p->rde._szBedSize.Width, p->rde._szBedSize.Height);
-			return sz;
+			return new Size(pScanner->rde._szBedSize.Width, pScanner->rde._szBedSize.Height);
 		}
-		public virtual ReadOnlyCollection<GalvoNor.Drawing.PaperSize> GetSupportedPaperSizes(PaperSource source)
+		public virtual ReadOnlyCollection<PaperSize> GetSupportedPaperSizes(PaperSource source)
 		{
 			return PaperSizes.GetSizesFromMm(GetBedSize(source));
 		}
@@ -220,9 +204,9 @@ namespace GalvoNor.Scanning
 			throw new InvalidEnumArgumentException("intent", intent, typeof(int));
 		}
 
-		unsafe protected virtual void Dispose(bool h)
+		unsafe protected virtual void Dispose(bool disposing)
 		{
-			if (h)
+			if (disposing)
 			{
 				NativeScanner* p = pScanner;
 				if (p != null)
@@ -264,9 +248,9 @@ namespace GalvoNor.Scanning
 		unsafe public NativeScannerManager* ManagerHandle;
 
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose(bool h)
+		protected override void Dispose(bool disposing)
 		{
-			if (h)
+			if (disposing)
 			{
 				try
 				{
