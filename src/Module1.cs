@@ -385,9 +385,9 @@ internal unsafe partial class Module1
     internal static void DestroyScanner(GalvoNor.Scanning.NativeScanner* scanner)
     {
         GCHandle.FromIntPtr(new IntPtr(scanner->scannerEvent.bridge)).Free();
-        SysFreeString(scanner->rde.bstrVendorDescription);
-        SysFreeString(scanner->rde.bstrFriendlyName);
-        SysFreeString(scanner->rde.bstrDeviceID);
+        SysFreeString(scanner->deviceEntry.bstrVendorDescription);
+        SysFreeString(scanner->deviceEntry.bstrFriendlyName);
+        SysFreeString(scanner->deviceEntry.bstrDeviceID);
         WiaItem2_Release(scanner->item);
     }
 

@@ -42,7 +42,7 @@ namespace GalvoNor.Scanning
 
 	public unsafe struct NativeScanner
 	{
-		public NativeDeviceEntry rde;
+		public NativeDeviceEntry deviceEntry;
 		public int IsScanInProgress;
 		public ScannerEvents scannerEvent;
 		internal void* item;
@@ -172,14 +172,14 @@ internal unsafe partial class Module1
 			CheckWia(WiaDevMgr2_CreateDevice(mgr->manager, deviceId, &item), "Failed to open the scanner");
 		var scanner = (NativeScanner*)@new((uint)sizeof(NativeScanner));
 		scanner->item = item;
-		scanner->rde.bstrVendorDescription = ReadString(item, WIA_DIP_VEND_DESC);
-		scanner->rde.bstrFriendlyName = ReadString(item, WIA_DIP_DEV_NAME);
-		scanner->rde.bstrDeviceID = ReadString(item, WIA_DIP_DEV_ID);
+		scanner->deviceEntry.bstrVendorDescription = ReadString(item, WIA_DIP_VEND_DESC);
+		scanner->deviceEntry.bstrFriendlyName = ReadString(item, WIA_DIP_DEV_NAME);
+		scanner->deviceEntry.bstrDeviceID = ReadString(item, WIA_DIP_DEV_ID);
 		int capabilities = ReadLong(item, WIA_DPS_DOCUMENT_HANDLING_CAPABILITIES);
-		scanner->rde.fFeeder = capabilities & FEED;
-		scanner->rde.fFlatbed = capabilities & FLAT;
-		scanner->rde.fFilmScan = capabilities & FILM_TPA;
-		scanner->rde._szBedSize = new Size(ToMm(ReadLong(item, WIA_DPS_HORIZONTAL_BED_SIZE)), ToMm(ReadLong(item, WIA_DPS_VERTICAL_BED_SIZE)));
+		scanner->deviceEntry.fFeeder = capabilities & FEED;
+		scanner->deviceEntry.fFlatbed = capabilities & FLAT;
+		scanner->deviceEntry.fFilmScan = capabilities & FILM_TPA;
+		scanner->deviceEntry._szBedSize = new Size(ToMm(ReadLong(item, WIA_DPS_HORIZONTAL_BED_SIZE)), ToMm(ReadLong(item, WIA_DPS_VERTICAL_BED_SIZE)));
 		scanner->IsScanInProgress = 0;
 		scanner->scannerEvent.bridge = GCHandle.ToIntPtr(GCHandle.Alloc(new EventBridge())).ToPointer();
 		return scanner;

@@ -117,9 +117,9 @@ namespace GalvoNor.Scanning
 			pScanner = null;
 		}
 
-		public virtual unsafe string Manufacturer => new String(pScanner->rde.bstrVendorDescription);
-		public virtual unsafe string Model => new String(pScanner->rde.bstrFriendlyName);
-		public virtual unsafe string ID => new String(pScanner->rde.bstrDeviceID);
+		public virtual unsafe string Manufacturer => new String(pScanner->deviceEntry.bstrVendorDescription);
+		public virtual unsafe string Model => new String(pScanner->deviceEntry.bstrFriendlyName);
+		public virtual unsafe string ID => new String(pScanner->deviceEntry.bstrDeviceID);
 		public virtual PaperSource PaperSource { get => source; set => source = value; }
 		public virtual PaperSize PaperSize { get => PaperSize.Max; set => ScanArea = PaperSizes.GetSizeInMm(value); }
 		public virtual unsafe bool IsScanInProgress => pScanner->IsScanInProgress == 1;
@@ -146,18 +146,18 @@ namespace GalvoNor.Scanning
 		public virtual unsafe ReadOnlyCollection<PaperSource> GetPaperSources()
 		{
 			var list = new List<PaperSource>();
-			if (pScanner->rde.fFeeder != 0)
+			if (pScanner->deviceEntry.fFeeder != 0)
 				list.Add(PaperSource.Feeder);
-			if (pScanner->rde.fFlatbed != 0)
+			if (pScanner->deviceEntry.fFlatbed != 0)
 				list.Add(PaperSource.Glass);
-			if (pScanner->rde.fFilmScan != 0)
+			if (pScanner->deviceEntry.fFilmScan != 0)
 				list.Add(PaperSource.Filmscan);
 			return new ReadOnlyCollection<PaperSource>(list);
 		}
 
 		unsafe public virtual Size GetBedSize(PaperSource source)
 		{
-			return new Size(pScanner->rde._szBedSize.Width, pScanner->rde._szBedSize.Height);
+			return new Size(pScanner->deviceEntry._szBedSize.Width, pScanner->deviceEntry._szBedSize.Height);
 		}
 		public virtual ReadOnlyCollection<PaperSize> GetSupportedPaperSizes(PaperSource source)
 		{
