@@ -108,9 +108,9 @@ internal unsafe partial class Module1
     {
         _RTL_CRITICAL_SECTION* stateLock = (_RTL_CRITICAL_SECTION*)((byte*)camera + StateLockOffset);
         EnterCriticalSection(stateLock);
-        bool flag = *((byte*)camera + StoppingFlagOffset) != 0;
+        bool stopping = *((byte*)camera + StoppingFlagOffset) != 0;
         LeaveCriticalSection(stateLock);
-        return flag;
+        return stopping;
     }
 
     internal static void SetStopping(NativeAndroidCamera* camera, bool value)
@@ -125,9 +125,9 @@ internal unsafe partial class Module1
     {
         _RTL_CRITICAL_SECTION* stateLock = (_RTL_CRITICAL_SECTION*)((byte*)camera + StateLockOffset);
         EnterCriticalSection(stateLock);
-        bool flag = *((byte*)camera + CapturingFlagOffset) != 0;
+        bool capturing = *((byte*)camera + CapturingFlagOffset) != 0;
         LeaveCriticalSection(stateLock);
-        return flag;
+        return capturing;
     }
 
     internal static void SetCapturing(NativeAndroidCamera* camera, bool value)
@@ -142,9 +142,9 @@ internal unsafe partial class Module1
     {
         _RTL_CRITICAL_SECTION* stateLock = (_RTL_CRITICAL_SECTION*)((byte*)camera + StateLockOffset);
         EnterCriticalSection(stateLock);
-        bool flag = *((byte*)camera + PreviewingFlagOffset) != 0;
+        bool previewing = *((byte*)camera + PreviewingFlagOffset) != 0;
         LeaveCriticalSection(stateLock);
-        return flag;
+        return previewing;
     }
 
     internal static void SetPreviewing(NativeAndroidCamera* camera, bool value)
@@ -702,10 +702,6 @@ internal unsafe partial class Module1
         target[1] = 0d;
         target[2] = 0d;
         target[3] = 0d;
-        target[3] = 0d;
-        target[2] = 0d;
-        target[1] = 0d;
-        target[0] = 0d;
         return vector;
     }
 

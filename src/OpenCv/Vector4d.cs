@@ -12,11 +12,11 @@ namespace OpenCv;
 internal struct Vector4d
 {
     [SpecialName]
-    public static unsafe void CopyFrom(Vector4d* _Par_0, Vector4d* _Par_1)
+    public static unsafe void CopyFrom(Vector4d* target, Vector4d* source)
     {
-        *(double*)_Par_0 = *(double*)_Par_1;
-        *(double*)((byte*) _Par_0 + 8L) = *(double*)((byte*) _Par_1 + 8L);
-        *(double*)((byte*) _Par_0 + 16L) = *(double*)((byte*) _Par_1 + 16L);
-        *(double*)((byte*) _Par_0 + 24L) = *(double*)((byte*) _Par_1 + 24L);
+        *(double*)target = *(double*)source;
+        *(double*)((byte*) target + 8L) = *(double*)((byte*) source + 8L);
+        *(double*)((byte*) target + 16L) = *(double*)((byte*) source + 16L);
+        *(double*)((byte*) target + 24L) = *(double*)((byte*) source + 24L);
     }
 }

@@ -9,7 +9,7 @@ namespace StandardCpp;
 internal struct CppValue
 {
     [SpecialName]
-    public static unsafe void AssignFrom(CppValue* _Par_0, CppValue* _Par_1)
+    public static unsafe void AssignFrom(CppValue* target, CppValue* source)
     {
     }
 }
