@@ -45,9 +45,8 @@ namespace GalvoNor.Camera
 			if (camera != null)
 			{
 				camera.Dispose();
-				EventArgs ea = EventArgs.Empty;
 				if (CameraDetached != null) 
-					CameraDetached(this,ea);
+					CameraDetached(this, EventArgs.Empty);
 				camera = null;
 			}
 		}
@@ -79,9 +78,8 @@ namespace GalvoNor.Camera
 
 		protected void OnCameraShutdown(object sender,EventArgs e)
 		{
-			EventArgs ea = EventArgs.Empty;
-			if (this.CameraDetached != null) 
-				CameraDetached(this,ea);
+			if (CameraDetached != null) 
+				CameraDetached(this, EventArgs.Empty);
 			camera = null;
 		}
 		

@@ -1,5 +1,3 @@
-using GalvoNor.Drawing;
-
 namespace GalvoNor.Camera.PowerShot
 {
 	enum Av
