@@ -1327,7 +1327,7 @@ internal unsafe partial class Module1
     }
 
     [SecuritySafeCritical]
-    internal static bool IsStartupComplete()
+    internal static bool NeedsInitialization()
     {
         return (NeedsPerProcessInit() && !PerProcessInitialized)
             || (NeedsNativeInit() && !NativeInitialized && __native_startup_state == __enative_startup_state.__uninitialized);
