@@ -92,7 +92,7 @@ internal unsafe struct ImageProcessor
 
 internal unsafe partial class Module1
 {
-    internal static ImageProcessor* GetImageProcessorContext(ImageProcessor* processor)
+    internal static ImageProcessor* ConstructImageProcessor(ImageProcessor* processor)
     {
         for (int index = 0; index < 120; index++)
         {

@@ -103,7 +103,7 @@ public class AndroidCamera : IDisposable
         var processorMemory = (ImageProcessor*)Module1.@new(600u);
         try
         {
-            processor = processorMemory != null ? Module1.GetImageProcessorContext(processorMemory) : null;
+            processor = processorMemory != null ? Module1.ConstructImageProcessor(processorMemory) : null;
         }
         catch
         {
