@@ -85,7 +85,7 @@ internal unsafe partial class Module1
         }
         if (*(void**)((byte*)camera + PingThreadOffset) != null)
         {
-            Sleep(843);
+            WaitForSingleObject(*(void**)((byte*)camera + PingThreadOffset), uint.MaxValue);
             CloseHandle(*(void**)((byte*)camera + PingThreadOffset));
             *(void**)((byte*)camera + PingThreadOffset) = null;
         }

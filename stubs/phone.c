@@ -6,7 +6,7 @@
  * square on a dark ground that moves or stands still, as raw 8-bit gray pixels after their width
  * and height; a still request gets a small BMP (message 4). PhoneStub_Act makes it do what a
  * phone does by itself (ping requests, a target change, a full encoder queue, a moving scene,
- * being unplugged) and PhoneStub_Get reads its state. */
+ * taking its time over each write, being unplugged) and PhoneStub_Get reads its state. */
 #include <stdlib.h>
 #include <string.h>
 #include <time.h>
@@ -21,7 +21,7 @@ static struct {
     pthread_cond_t cond;
     pthread_t thread;
     int open, identified, previewing, streaming, moving, unplugged, x;
-    int width, height, fps, bitrate, zoom, refocus, pong, pings, pingRequested, answered;
+    int width, height, fps, bitrate, zoom, refocus, pong, pings, pingRequested, answered, slow, writing;
     uint32_t timeout;
     char ids[2][64];
     uint8_t *out;
@@ -181,7 +181,7 @@ int WinUsb_Initialize(Handle *device, void **iface)
     }
     phone.open = 1;
     phone.identified = phone.previewing = phone.streaming = phone.unplugged = phone.pingRequested = 0;
-    phone.moving = 1;
+    phone.moving = 1, phone.slow = 0;
     phone.width = 160, phone.height = 120, phone.fps = 15;
     phone.outLength = 0, phone.inState = 0;
     memset(phone.ids, 0, sizeof phone.ids);
@@ -290,9 +290,9 @@ int WinUsb_ReadPipe(void *iface, uint8_t pipe, uint8_t *buffer, uint32_t length,
 
 int WinUsb_WritePipe(void *iface, uint8_t pipe, const uint8_t *buffer, uint32_t length, uint32_t *written, void *overlapped)
 {
-    uint32_t error;
+    uint32_t error, delay = 0;
     pthread_mutex_lock(&phone.lock);
-    if (!(error = pipe_error(iface)))
+    if (!(error = pipe_error(iface))) {
         for (uint32_t i = 0; i < length; i++) {
             uint8_t value = buffer[i];
             if (phone.inState == 0)
@@ -310,7 +310,16 @@ int WinUsb_WritePipe(void *iface, uint8_t pipe, const uint8_t *buffer, uint32_t 
                     phone.in[phone.inLength++] = value;
             }
         }
+        delay = (uint32_t)phone.slow;
+        phone.writing += delay > 0;
+    }
     pthread_mutex_unlock(&phone.lock);
+    if (delay) {
+        usleep(delay * 1000);
+        pthread_mutex_lock(&phone.lock);
+        phone.writing--;
+        pthread_mutex_unlock(&phone.lock);
+    }
     if (error)
         return fail(error);
     *written = length;
@@ -329,6 +338,8 @@ void PhoneStub_Act(const char *action, int value)
         send_message(6, 0, 0);
     else if (!strcmp(action, "moving"))
         phone.moving = value;
+    else if (!strcmp(action, "slow"))
+        phone.slow = value;
     else if (!strcmp(action, "unplug")) {
         phone.unplugged = 1;
         pthread_cond_broadcast(&phone.cond);
@@ -339,9 +350,9 @@ void PhoneStub_Act(const char *action, int value)
 int PhoneStub_Get(const char *what)
 {
     static const char *names[] = { "open", "previewing", "streaming", "width", "height", "fps", "bitrate",
-                                   "zoom", "refocus", "pong", "pings", "answered" };
+                                   "zoom", "refocus", "pong", "pings", "answered", "writing" };
     int *values[] = { &phone.open, &phone.previewing, &phone.streaming, &phone.width, &phone.height, &phone.fps,
-                      &phone.bitrate, &phone.zoom, &phone.refocus, &phone.pong, &phone.pings, &phone.answered };
+                      &phone.bitrate, &phone.zoom, &phone.refocus, &phone.pong, &phone.pings, &phone.answered, &phone.writing };
     int result = -1;
     pthread_mutex_lock(&phone.lock);
     for (size_t i = 0; i < sizeof names / sizeof *names; i++)

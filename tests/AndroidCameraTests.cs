@@ -219,7 +219,10 @@ public unsafe class AndroidCameraTests : IDisposable
     [Fact]
     public void DisconnectReleasesThePhoneAndDisposeEndsTheCamera()
     {
+        PhoneStub_Act("slow", 2000);
+        Assert.True(WaitFor(() => PhoneStub_Get("writing") == 1));
         camera.Disconnect();
+        Assert.Equal(0, PhoneStub_Get("writing"));
         Assert.Equal(0, PhoneStub_Get("open"));
         Assert.Throws<CameraException>(() => camera.Start());
         camera.Dispose();
