@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Threading;
 using GalvoNor.Camera;
@@ -52,6 +53,21 @@ public unsafe class AndroidCameraTests : IDisposable
         return true;
     }
 
+    // Counts the cameras that the collector finalized, which it does only when nothing holds them.
+    class CountedCamera : AndroidCamera
+    {
+        public static int Finalized;
+
+        public CountedCamera(void* device) : base(device)
+        {
+        }
+
+        ~CountedCamera() => Interlocked.Increment(ref Finalized);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    static void FailToConnect() => Assert.Throws<CameraException>(() => new CountedCamera(null));
+
     void WaitForFrames(int count)
     {
         int target = Volatile.Read(ref frames) + count;
@@ -80,6 +96,13 @@ public unsafe class AndroidCameraTests : IDisposable
         Assert.True(WaitFor(() => camera.IsReady()));
         Assert.Equal(1, ready);
         Assert.Equal(1, PhoneStub_Get("previewing"));
+        FailToConnect();
+        Assert.True(WaitFor(() =>
+        {
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            return CountedCamera.Finalized > 0;
+        }));
     }
 
     [Fact]

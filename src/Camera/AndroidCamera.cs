@@ -91,12 +91,16 @@ public class AndroidCamera : IDisposable
             }
             catch
             {
+                Module1.CloseDevice(cameraMemory);
                 Module1.delete(cameraMemory);
                 throw;
             }
         }
         catch (Win32Exception ex)
         {
+            Module1.FreeGcHandle((NativeBridgeState*)bridge);
+            Module1.delete(bridge);
+            bridge = null;
             throw new CameraException(ex.Message, ex);
         }
 
