@@ -171,15 +171,28 @@ internal unsafe partial class Module1
 		fixed (char* deviceId = id)
 			CheckWia(WiaDevMgr2_CreateDevice(mgr->manager, deviceId, &item), "Failed to open the scanner");
 		var scanner = (NativeScanner*)@new((uint)sizeof(NativeScanner));
+		*scanner = default(NativeScanner);
 		scanner->item = item;
-		scanner->deviceEntry.bstrVendorDescription = ReadString(item, WIA_DIP_VEND_DESC);
-		scanner->deviceEntry.bstrFriendlyName = ReadString(item, WIA_DIP_DEV_NAME);
-		scanner->deviceEntry.bstrDeviceID = ReadString(item, WIA_DIP_DEV_ID);
-		int capabilities = ReadLong(item, WIA_DPS_DOCUMENT_HANDLING_CAPABILITIES);
-		scanner->deviceEntry.fFeeder = capabilities & FEED;
-		scanner->deviceEntry.fFlatbed = capabilities & FLAT;
-		scanner->deviceEntry.fFilmScan = capabilities & FILM_TPA;
-		scanner->deviceEntry._szBedSize = new Size(ToMm(ReadLong(item, WIA_DPS_HORIZONTAL_BED_SIZE)), ToMm(ReadLong(item, WIA_DPS_VERTICAL_BED_SIZE)));
+		try
+		{
+			scanner->deviceEntry.bstrVendorDescription = ReadString(item, WIA_DIP_VEND_DESC);
+			scanner->deviceEntry.bstrFriendlyName = ReadString(item, WIA_DIP_DEV_NAME);
+			scanner->deviceEntry.bstrDeviceID = ReadString(item, WIA_DIP_DEV_ID);
+			int capabilities = ReadLong(item, WIA_DPS_DOCUMENT_HANDLING_CAPABILITIES);
+			scanner->deviceEntry.fFeeder = capabilities & FEED;
+			scanner->deviceEntry.fFlatbed = capabilities & FLAT;
+			scanner->deviceEntry.fFilmScan = capabilities & FILM_TPA;
+			scanner->deviceEntry._szBedSize = new Size(ToMm(ReadLong(item, WIA_DPS_HORIZONTAL_BED_SIZE)), ToMm(ReadLong(item, WIA_DPS_VERTICAL_BED_SIZE)));
+		}
+		catch
+		{
+			SysFreeString(scanner->deviceEntry.bstrVendorDescription);
+			SysFreeString(scanner->deviceEntry.bstrFriendlyName);
+			SysFreeString(scanner->deviceEntry.bstrDeviceID);
+			WiaItem2_Release(item);
+			delete(scanner);
+			throw;
+		}
 		scanner->IsScanInProgress = 0;
 		scanner->scannerEvent.bridge = GCHandle.ToIntPtr(GCHandle.Alloc(new EventBridge())).ToPointer();
 		return scanner;
